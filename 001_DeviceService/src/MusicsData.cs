@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace DeviceService
+{
+    public class MusicsData
+    {
+        public List<Music> musics;
+
+        public MusicsData()
+        {
+            this.musics = new List<Music>();
+        }
+
+        public void Clear()
+        {
+            this.musics.Clear();
+        }
+
+        /// <summary>
+        /// Returns the tracks of this list that have no op_Equality match in param. Duplicates here
+        /// are all kept. The cost is O(n*m). If this list is empty, param is never touched, so it
+        /// may be null.
+        /// </summary>
+        public MusicsData op_Subtraction(MusicsData param)
+        {
+            if (this.musics.Count == 0)
+            {
+                return new MusicsData();
+            }
+
+            MusicsData newMusicsData = new MusicsData();
+
+            foreach (Music data in musics)
+            {
+                if (!param.Contains(data))
+                {
+                    newMusicsData.musics.Add(data);
+                }
+            }
+
+            return newMusicsData;
+        }
+
+        public void Add(Music param)
+        {
+            this.musics.Add(param);            
+        }
+
+        /// <summary>
+        /// Linear scan using Media.op_Equality.
+        /// </summary>
+        public bool Contains(Music param)
+        {
+            foreach (Music data in musics)
+            {
+                if (param.op_Equality(data))
+                    return true;
+            }
+            return false;
+        }
+    }
+}
