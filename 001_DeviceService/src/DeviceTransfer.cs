@@ -95,11 +95,17 @@ namespace DeviceService
 		}
 
 		/// <summary>
-		/// This reads the contacts field but never fills it, unlike PrepareNotesData. Returns 1
-		/// when contacts wait in it, otherwise -1.
+		/// Works out the contacts missing on the target and stores them in m_transferContactsData,
+		/// as PrepareNotesData does. Returns 1 when contacts wait in it, otherwise -1.
 		/// </summary>
 		public ErrorCode PrepareContactsData()
 		{
+			ContactsData contactsData = new ContactsData();
+			ContactsData contactsData1 = new ContactsData();
+			contactsData.Parse((int)m_fromDeviceManager.GetContacts());
+			contactsData1.Parse((int)m_toDeviceManager.GetContacts());
+			m_transferContactsData = contactsData.op_Subtraction(contactsData1);
+
 			int errorCode = -1;
 			if (m_transferContactsData.contacts.Count > 0)
 			{
@@ -331,11 +337,11 @@ namespace DeviceService
 
 			SendProgress(DataType.DT_COMMUNICATION_NOTES, 0.0, "");
 			sbyte* fromData = m_fromDeviceManager.GetNotes();
-			notesData.Parse((int)fromData);
+			notesData.Parse((Notes*)fromData);
 			SendProgress(DataType.DT_COMMUNICATION_NOTES, 0.01, "");
 
 			sbyte* toData = m_toDeviceManager.GetNotes();
-			notesData1.Parse((int)toData);
+			notesData1.Parse((Notes*)toData);
 			SendProgress(DataType.DT_COMMUNICATION_NOTES, 0.02, "");
 
 			m_transferNotesData = notesData.op_Subtraction(notesData1);
@@ -503,10 +509,10 @@ namespace DeviceService
 			NotesData transferNotesData;
 
 			sbyte* fromData = m_fromDeviceManager.GetNotes();
-			fromNotesData.Parse((int)fromData);
+			fromNotesData.Parse((Notes*)fromData);
 
 			sbyte* toData = m_toDeviceManager.GetNotes();
-			toNotesData.Parse((int)toData);
+			toNotesData.Parse((Notes*)toData);
 
 			transferNotesData = fromNotesData.op_Subtraction(toNotesData);
 
@@ -521,11 +527,24 @@ namespace DeviceService
 		}
 
 		/// <summary>
-		/// Always reports success, without working out a difference for bookmarks.
+		/// Stores the bookmarks missing on the target in m_transferBookmarksData. Returns 1 when
+		/// there are any, otherwise -1.
 		/// </summary>
 		public ErrorCode PrepareBookmarksData()
 		{
-			return ErrorCode.SUCCESS;
+			BookmarksData bookmarksData = new BookmarksData();
+			BookmarksData bookmarksData1 = new BookmarksData();
+			bookmarksData.Parse((Bookmarks*)m_fromDeviceManager.GetBookmarks());
+			bookmarksData1.Parse((Bookmarks*)m_toDeviceManager.GetBookmarks());
+			m_transferBookmarksData = bookmarksData.op_Subtraction(bookmarksData1);
+
+			int errorCode = -1;
+			if (m_transferBookmarksData.bookmarks.Count > 0)
+			{
+				errorCode = -errorCode;
+			}
+
+			return (ErrorCode)errorCode;
 		}
 
 		/// <summary>
@@ -678,10 +697,10 @@ namespace DeviceService
 			BookmarksData transferBookmarksData;
 
 			sbyte* fromData = m_fromDeviceManager.GetBookmarks();
-			fromBookmarksData.Parse((int)fromData);
+			fromBookmarksData.Parse((Bookmarks*)fromData);
 
 			sbyte* toData = m_toDeviceManager.GetBookmarks();
-			toBookmarksData.Parse((int)toData);
+			toBookmarksData.Parse((Bookmarks*)toData);
 
 			transferBookmarksData = fromBookmarksData.op_Subtraction(toBookmarksData);
 
@@ -706,11 +725,11 @@ namespace DeviceService
 
 			SendProgress(DataType.DT_PERSONALDATA_SCHEDULE, 0.0, "");
 			sbyte* fromData = m_fromDeviceManager.GetCalendars();
-			calendarData.Parse((int)fromData);
+			calendarData.Parse((Calendarks*)fromData);
 			SendProgress(DataType.DT_PERSONALDATA_SCHEDULE, 0.01, "");
 
 			sbyte* toData = m_toDeviceManager.GetCalendars();
-			calendarData1.Parse((int)toData);
+			calendarData1.Parse((Calendarks*)toData);
 			SendProgress(DataType.DT_PERSONALDATA_SCHEDULE, 0.02, "");
 
 			m_transferCalendarsData = calendarData.op_Subtraction(calendarData1);
@@ -886,10 +905,10 @@ namespace DeviceService
 			CalendarsData transferCalendarsData;
 
 			sbyte* fromData = m_fromDeviceManager.GetCalendars();
-			fromCalendarsData.Parse((int)fromData);
+			fromCalendarsData.Parse((Calendarks*)fromData);
 
 			sbyte* toData = m_toDeviceManager.GetCalendars();
-			toCalendarsData.Parse((int)toData);
+			toCalendarsData.Parse((Calendarks*)toData);
 
 			transferCalendarsData = fromCalendarsData.op_Subtraction(toCalendarsData);
 
@@ -933,10 +952,10 @@ namespace DeviceService
 			PhotosData transferPhotosData;
 
 			sbyte* fromData = m_fromDeviceManager.GetAllPhotos(false);
-			fromDevicePhotosData.Parse((int)fromData);
+			fromDevicePhotosData.Parse((PhotoInfo*)fromData);
 
 			sbyte* toData = m_toDeviceManager.GetAllPhotos(false);
-			toDevicePhotosData.Parse((int)toData);
+			toDevicePhotosData.Parse((PhotoInfo*)toData);
 
 			transferPhotosData = fromDevicePhotosData.op_Subtraction(toDevicePhotosData);
 			m_transferPhotosData = transferPhotosData;
@@ -1043,10 +1062,10 @@ namespace DeviceService
 			PhotosData transferPhotosData;
 
 			sbyte* fromData = m_fromDeviceManager.GetAllPhotos(false);
-			fromPhotosData.Parse((int)fromData);
+			fromPhotosData.Parse((PhotoInfo*)fromData);
 
 			sbyte* toData = m_toDeviceManager.GetAllPhotos(false);
-			toPhotosData.Parse((int)toData);
+			toPhotosData.Parse((PhotoInfo*)toData);
 
 			transferPhotosData = fromPhotosData.op_Subtraction(toPhotosData);
 
@@ -1295,7 +1314,7 @@ namespace DeviceService
 				// Each slot gets the video's int handle, and the cursor moves by sizeof(int),
 				// which is 4, to the next slot.
 				int* a = (int*)(trackList_next);
-				*a = videoToUpLoad.data;
+				*a = (int)videoToUpLoad.data;
 				trackList_next = (tractInfo**)((byte*)trackList_next + sizeof(int));
 			}
 
@@ -1579,7 +1598,7 @@ namespace DeviceService
 			foreach (Music musicToUpload in paramMusicsToUpload)
 			{
 				int* a = (int*)(trackList_next);
-				*a = musicToUpload.data;
+				*a = (int)musicToUpload.data;
 				trackList_next = (tractInfo**)((byte*)trackList_next + sizeof(int));
 			}
 
@@ -1641,12 +1660,11 @@ namespace DeviceService
 			BooksData transferiBooksData;
 
 			IBookInfo* fromData = m_fromDeviceManager.GetAllIBooks();
-			// The book count given to Parse is fixed at 100 here. GetTransferBooks reads the list
-			// and count from the IBookInfo instead.
-			fromDeviceiBooksData.Parse((int)fromData, 100);
+			// The list and count come from the IBookInfo, as in GetTransferBooks.
+			fromDeviceiBooksData.Parse(fromData->list, fromData->count);
 
 			IBookInfo* toData = m_toDeviceManager.GetAllIBooks();
-			toDeviceiBooksData.Parse((int)toData, 100);
+			toDeviceiBooksData.Parse(toData->list, toData->count);
 
 			transferiBooksData = fromDeviceiBooksData.op_Subtraction(toDeviceiBooksData);
 			m_transferBooksData = transferiBooksData;
@@ -1835,10 +1853,10 @@ namespace DeviceService
 			BooksData transferBooksData;
 
 			IBookInfo* fromiBookInfo = m_fromDeviceManager.GetAllIBooks();
-			fromBooksData.Parse((int)fromiBookInfo->list, (int)fromiBookInfo->count);
+			fromBooksData.Parse(fromiBookInfo->list, fromiBookInfo->count);
 
 			IBookInfo* toiBookInfo = m_toDeviceManager.GetAllIBooks();
-			toBooksData.Parse((int)toiBookInfo->list, (int)toiBookInfo->count);
+			toBooksData.Parse(toiBookInfo->list, toiBookInfo->count);
 
 			transferBooksData = fromBooksData.op_Subtraction(toBooksData);
 

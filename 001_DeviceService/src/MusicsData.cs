@@ -60,5 +60,22 @@ namespace DeviceService
             }
             return false;
         }
+
+        /// <summary>
+        /// param is the address of the media block that GetAllMedias returns: the record count at
+        /// offset 0 and the address of the contiguous tractInfo array at offset 4. Only the songs
+        /// (mediatype 1) are kept, each with its index in the list as TrackListPos.
+        /// </summary>
+        public unsafe bool Parse(int param)
+        {
+            int count = *(int*)param;
+            tractInfo* tracks = (tractInfo*)(*(int*)(param + 4));
+            for (int i = 0; i < count; i++)
+            {
+                if (tracks[i].mediatype == 1)
+                    this.musics.Add(new Music(tracks + i, 0, i));
+            }
+            return true;
+        }
     }
 }

@@ -87,7 +87,7 @@ namespace DeviceService
                 {
                     // The int at offset 4 is taken as the address of a packed array with 24-byte
                     // records, so record 2 starts 48 bytes past it.
-                    this.notes.Add(new Note(*(int*)((byte*)param + 4) + num * 24));
+                    this.notes.Add(new Note((ZpNote*)(*(int*)((byte*)param + 4) + num * 24)));
                     num++;
                 }
                 result = true;

@@ -1,0 +1,8 @@
+namespace DeviceService
+{
+    public enum TransferStatus
+    {
+        TS_PROCESSING,
+        TS_STOP
+    }
+}
