@@ -40,7 +40,7 @@ namespace HEIC2JPGWrapper
             // 开始写入
             for (int i = 0; i < buffLength; i++)
             {
-                w.Write((int)buff[i]);
+                w.Write(buff[i]);
             }
             w.Close();
             fs.Close();
