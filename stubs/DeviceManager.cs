@@ -128,9 +128,7 @@ namespace DeviceService
         public int AddNote(ZpNote* note)
         {
             ZpNote* copy = (ZpNote*)NativeMemory.Copy(note, sizeof(ZpNote));
-            uint* fields = (uint*)copy;
-            for (int i = 0; i < 5; i++)
-                fields[i] = NativeMemory.Address(NativeMemory.CopyString((sbyte*)fields[i]));
+            CopyAddressedStrings((uint*)copy, 5);
             m_notes.Add((IntPtr)copy);
             return 1;
         }
@@ -253,6 +251,13 @@ namespace DeviceService
                 fields[i] = NativeMemory.CopyString(fields[i]);
         }
 
+        /// <summary>The same for strings whose addresses are kept in 32-bit fields.</summary>
+        private static void CopyAddressedStrings(uint* fields, int count)
+        {
+            for (int i = 0; i < count; i++)
+                fields[i] = NativeMemory.Address(NativeMemory.CopyString((sbyte*)fields[i]));
+        }
+
         /// <summary>Copies an array of records that hold only string pointers.</summary>
         private static void* CopyRecords(void* records, int count, int size)
         {
@@ -266,9 +271,7 @@ namespace DeviceService
         private static tractInfo* CopyTrack(tractInfo* track)
         {
             tractInfo* copy = (tractInfo*)NativeMemory.Copy(track, sizeof(tractInfo));
-            uint* fields = (uint*)copy;
-            for (int i = 0; i < 6; i++)
-                fields[i] = NativeMemory.Address(NativeMemory.CopyString((sbyte*)fields[i]));
+            CopyAddressedStrings((uint*)copy, 6);
             return copy;
         }
 
@@ -325,18 +328,20 @@ namespace DeviceService
         /// <summary>Keeps the record and the file from folder on the device; fails when the file is not there.</summary>
         private int Upload(List<IntPtr> records, IntPtr record, string path, string folder)
         {
-            if (path == null || !File.Exists(LocalPath(path, folder)))
+            string local = path == null ? null : LocalPath(path, folder);
+            if (local == null || !File.Exists(local))
                 return 0;
-            m_files[path] = File.ReadAllBytes(LocalPath(path, folder));
+            m_files[path] = File.ReadAllBytes(local);
             records.Add(record);
             return 1;
         }
 
         private static int DeleteLocal(string path, string folder)
         {
-            if (path == null || !File.Exists(LocalPath(path, folder)))
+            string local = path == null ? null : LocalPath(path, folder);
+            if (local == null || !File.Exists(local))
                 return 0;
-            File.Delete(LocalPath(path, folder));
+            File.Delete(local);
             return 1;
         }
     }

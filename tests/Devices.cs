@@ -6,6 +6,21 @@ using DeviceService;
 
 namespace DeviceService.Tests
 {
+    /// <summary>A DeviceTransfer from a simulated source to a simulated target, with its data folder.</summary>
+    public abstract class TwoDevices
+    {
+        protected readonly DeviceManager source = new DeviceManager();
+        protected readonly DeviceManager target = new DeviceManager();
+        protected readonly string dataFolder = Devices.NewFolder();
+        protected readonly DeviceTransfer transfer;
+
+        protected TwoDevices()
+        {
+            transfer = new DeviceTransfer(source, target);
+            transfer.SetDataFilePath(dataFolder);
+        }
+    }
+
     /// <summary>Test helpers: folders, image bytes, and what a simulated device holds.</summary>
     internal static unsafe class Devices
     {

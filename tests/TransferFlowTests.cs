@@ -15,18 +15,12 @@ using Xunit;
 namespace DeviceService.Tests
 {
     /// <summary>The conflict questions, the progress events and the stop, across data types.</summary>
-    public unsafe class TransferFlowTests
+    public unsafe class TransferFlowTests : TwoDevices
     {
-        private readonly DeviceManager source = new DeviceManager();
-        private readonly DeviceManager target = new DeviceManager();
-        private readonly string dataFolder = Devices.NewFolder();
-        private readonly DeviceTransfer transfer;
         private readonly List<AskForTransferStrategyArgs> questions = new List<AskForTransferStrategyArgs>();
 
         public TransferFlowTests()
         {
-            transfer = new DeviceTransfer(source, target);
-            transfer.SetDataFilePath(dataFolder);
             foreach (DeviceManager device in new[] { source, target })
             {
                 device.AddContact(ContactSimulator.Contact("Ann", "", "Lee", "555-0100"));

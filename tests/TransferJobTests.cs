@@ -19,19 +19,8 @@ namespace DeviceService.Tests
     /// item that the source holds too. With no handler the conflict question keeps its default,
     /// which skips that item.
     /// </summary>
-    public unsafe class TransferJobTests
+    public unsafe class TransferJobTests : TwoDevices
     {
-        private readonly DeviceManager source = new DeviceManager();
-        private readonly DeviceManager target = new DeviceManager();
-        private readonly string dataFolder = Devices.NewFolder();
-        private readonly DeviceTransfer transfer;
-
-        public TransferJobTests()
-        {
-            transfer = new DeviceTransfer(source, target);
-            transfer.SetDataFilePath(dataFolder);
-        }
-
         [Fact]
         public void Contacts_missing_on_the_target_are_copied()
         {
