@@ -93,9 +93,11 @@ namespace DeviceService.Tests
             source.UpLoadPhoto(PhotoSimulator.Photo(1, "/DCIM/IMG_1.png", red, 10), Devices.FolderWith("/DCIM/IMG_1.png", red));
             byte[] blue = Devices.Png(Color.Blue, 5, 2);
             source.UpLoadPhoto(PhotoSimulator.Photo(2, "/DCIM/IMG_2.png", blue, 20), Devices.FolderWith("/DCIM/IMG_2.png", blue));
+            target.UpLoadPhoto(PhotoSimulator.Photo(1, "/DCIM/IMG_1.png", red, 10), Devices.FolderWith("/DCIM/IMG_1.png", red));
 
             Assert.Equal(ErrorCode.SUCCESS, transfer.PreparePhotosData());
             Assert.Equal(ErrorCode.SUCCESS, transfer.TransferPhotos());
+            Assert.Equal(-1, (int)transfer.TransferPhotos());
 
             List<Photo> held = Devices.Photos(target).photos;
             Assert.Equal(new[] { "/DCIM/IMG_1.png", "/DCIM/IMG_2.png" }, held.Select(p => p.remotePath));

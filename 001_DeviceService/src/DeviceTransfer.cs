@@ -1052,8 +1052,8 @@ namespace DeviceService
 		}
 
 		/// <summary>
-		/// Returns the full source list rather than the difference, or null when the source has no
-		/// photos. The ref lists are filled the same way as for the other types.
+		/// Returns the photos missing on the target, or null when there are none. The ref lists are
+		/// filled the same way as for the other types.
 		/// </summary>
 		public PhotosData GetTransferPhotos(ref PhotosData repeatPhotosData, ref PhotosData noRepeatPhotosData)
 		{
@@ -1072,11 +1072,11 @@ namespace DeviceService
 			noRepeatPhotosData = transferPhotosData;
 			repeatPhotosData = fromPhotosData.op_Subtraction(transferPhotosData);
 
-			if (fromPhotosData.photos.Count <= 0)
+			if (noRepeatPhotosData.photos.Count <= 0)
 			{
 				return null;
 			}
-			return fromPhotosData;
+			return noRepeatPhotosData;
 		}
 
 		/// <summary>
