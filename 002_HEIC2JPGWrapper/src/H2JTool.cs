@@ -37,13 +37,19 @@ namespace HEIC2JPGWrapper
             }
             System.IO.FileStream fs = new System.IO.FileStream(savePath, System.IO.FileMode.CreateNew);
             System.IO.BinaryWriter w = new System.IO.BinaryWriter(fs);
-            // 开始写入
-            for (int i = 0; i < buffLength; i++)
+            try
             {
-                w.Write(buff[i]);
+                // 开始写入
+                for (int i = 0; i < buffLength; i++)
+                {
+                    w.Write(buff[i]);
+                }
             }
-            w.Close();
-            fs.Close();
+            finally
+            {
+                w.Close();
+                fs.Close();
+            }
         }
 
         protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
