@@ -84,6 +84,10 @@ namespace DeviceService.Tests
             CalendarsData held = Devices.Calendars(target);
             Assert.Single(held.calendars);
             Assert.Equal(new[] { "Dentist", "Lunch" }, held.events.Select(e => e.summary));
+
+            held.Clear();
+            held.Parse((Calendarks*)target.GetCalendars());
+            Assert.Equal(new[] { "Dentist", "Lunch" }, held.events.Select(e => e.summary));
         }
 
         [Fact]
@@ -92,7 +96,9 @@ namespace DeviceService.Tests
             byte[] red = Devices.Png(Color.Red);
             source.UpLoadPhoto(PhotoSimulator.Photo(1, "/DCIM/IMG_1.png", red, 10), Devices.FolderWith("/DCIM/IMG_1.png", red));
             byte[] blue = Devices.Png(Color.Blue, 5, 2);
-            source.UpLoadPhoto(PhotoSimulator.Photo(2, "/DCIM/IMG_2.png", blue, 20), Devices.FolderWith("/DCIM/IMG_2.png", blue));
+            Photos* inAlbum = PhotoSimulator.Photo(2, "/DCIM/IMG_2.png", blue, 20);
+            inAlbum->PhotoAlbumType = (IPhotoAlbumType)2;
+            source.UpLoadPhoto(inAlbum, Devices.FolderWith("/DCIM/IMG_2.png", blue));
             target.UpLoadPhoto(PhotoSimulator.Photo(1, "/DCIM/IMG_1.png", red, 10), Devices.FolderWith("/DCIM/IMG_1.png", red));
 
             Assert.Equal(ErrorCode.SUCCESS, transfer.PreparePhotosData());
@@ -102,6 +108,7 @@ namespace DeviceService.Tests
             List<Photo> held = Devices.Photos(target).photos;
             Assert.Equal(new[] { "/DCIM/IMG_1.png", "/DCIM/IMG_2.png" }, held.Select(p => p.remotePath));
             Assert.Equal(5, held[1].picData.Width);
+            Assert.Equal((AlbumType)2, held[1].albumType);
             Assert.Empty(Directory.GetFiles(dataFolder));
             Assert.Equal(1, target.DownloadPhoto(held[1].sourceData, dataFolder));
             Assert.Equal(blue, File.ReadAllBytes(Path.Combine(dataFolder, "IMG_2.png")));

@@ -14,10 +14,11 @@ namespace DeviceService{
 		}
 
 		/// <summary>
-		/// Only calendars are cleared; the events list is kept.
+		/// Clears the calendars and their flattened events.
 		/// </summary>
 		public void Clear(){
 			calendars.Clear();
+			events.Clear();
 		}
 		/// <summary>
 		/// Calendars and events are subtracted separately; an empty calendar list returns an empty

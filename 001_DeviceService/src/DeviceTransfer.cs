@@ -1318,7 +1318,9 @@ namespace DeviceService
 				trackList_next = (tractInfo**)((byte*)trackList_next + sizeof(int));
 			}
 
-			if (m_toDeviceManager.UploadMusics(trackList, paramVideosToUpLoad.Count, m_dataFilePath) == 1)
+			int uploaded = m_toDeviceManager.UploadMusics(trackList, paramVideosToUpLoad.Count, m_dataFilePath);
+			Marshal.FreeHGlobal(new IntPtr(trackList));
+			if (uploaded == 1)
 			{
 				return ErrorCode.SUCCESS;
 			}
@@ -1602,7 +1604,9 @@ namespace DeviceService
 				trackList_next = (tractInfo**)((byte*)trackList_next + sizeof(int));
 			}
 
-			if (m_toDeviceManager.UploadMusics(trackList, paramMusicsToUpload.Count, m_dataFilePath) == 1)
+			int uploaded = m_toDeviceManager.UploadMusics(trackList, paramMusicsToUpload.Count, m_dataFilePath);
+			Marshal.FreeHGlobal(new IntPtr(trackList));
+			if (uploaded == 1)
 			{
 				return ErrorCode.SUCCESS;
 			}

@@ -12,9 +12,12 @@ namespace DeviceService{
 		public void logMessage(String msg)
 		{
 			if(sw != null){
-				String nowTime = DateTime.Now.ToString("HH:mm:ss.fff");
-				sw.WriteLine(nowTime + " " + msg);
-				sw.Flush();
+				// One writer at a time, so lines from threads sharing the logger do not mix.
+				lock(sw){
+					String nowTime = DateTime.Now.ToString("HH:mm:ss.fff");
+					sw.WriteLine(nowTime + " " + msg);
+					sw.Flush();
+				}
 			}
 		}
 
@@ -29,14 +32,16 @@ namespace DeviceService{
 				// Double-checked creation under a process mutex, so only one instance opens the
 				// log file.
 				_mut.WaitOne();
-			
-				if(_instance == null)
-				{
-					_instance = new Logger();
-					_instance.logMessage("Logger Initilized");
+				try{
+					if(_instance == null)
+					{
+						_instance = new Logger();
+						_instance.logMessage("Logger Initilized");
+					}
 				}
-
-				_mut.ReleaseMutex();
+				finally{
+					_mut.ReleaseMutex();
+				}
 			}
 			return _instance;
 		}

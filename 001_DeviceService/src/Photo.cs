@@ -66,8 +66,11 @@ namespace DeviceService
             try
             {
                 // The outer Bitmap is a copy so the returned image does not keep the stream alive;
-                // GDI+ needs the source stream open for a bitmap built straight from it.
-                Bitmap bitmap = new Bitmap(new Bitmap(memoryStream));
+                // GDI+ needs the source stream open for a bitmap built straight from it, so that
+                // one is disposed once copied.
+                Bitmap source = new Bitmap(memoryStream);
+                Bitmap bitmap = new Bitmap(source);
+                source.Dispose();
                 result = bitmap;
             }
             catch (System.ArgumentNullException ex)
@@ -118,6 +121,7 @@ namespace DeviceService
                 text2 = Module1.FromUtf8ToString(num);
             }
             this.albumUUID = text2;
+            this.albumType = (AlbumType)(*(int*)((byte*)param));
             this.extName = (PhotoExtName)(*(int*)((byte*)param + 8));
             this.photoType = (PhotoType)(*(int*)((byte*)param + 4));
             this.photoId = *(int*)((byte*)param + 16);
